@@ -65,7 +65,7 @@ public class ExDebug {
 	public static bool CheckChan(Chan chan)
 	{
 		// A channel passes when its bit is set in the mask, e.g. Fight=8 tests the value 256.
-		if((m_EnableLogChan&(1 <<(int)chan) ) > 0)
+		if((m_EnableLogChan&(1 <<(int)chan) ) != 0)
 		{
 			return true;
 		}

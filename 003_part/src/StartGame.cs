@@ -53,6 +53,7 @@ public class StartGame : MonoBehaviour
 	void Start ()
 	{
 		DataPath = Application.persistentDataPath;
+		Application.logMessageReceived += ExDebug.OnLogCallback;
 
 		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
 		string language = string.Empty;

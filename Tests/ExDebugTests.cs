@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class ExDebugTests : Scene
+{
+	static List<string> Sent(System.Action log)
+	{
+		List<string> sent = new List<string>();
+		Application.LogCallback record = (condition, trace, type) => sent.Add(type + ":" + condition);
+		Application.logMessageReceived += record;
+		try { log(); } finally { Application.logMessageReceived -= record; }
+		return sent;
+	}
+
+	[Fact]
+	public void ChannelsAndSwitchesDecideWhatIsSentButErrorsAlwaysGo()
+	{
+		try
+		{
+			Assert.False(ExDebug.CheckChan(ExDebug.Chan.Engineer31));
+			ExDebug.SetLogChan(ExDebug.Chan.Engineer31, true);
+			Assert.True(ExDebug.CheckChan(ExDebug.Chan.Engineer31));
+			ExDebug.SetLogChan(ExDebug.Chan.Fight, false);
+			Assert.Empty(Sent(() => ExDebug.Log("fight", ExDebug.Chan.Fight)));
+			Assert.Single(Sent(() => ExDebug.Log("engineer", ExDebug.Chan.Engineer31)));
+
+			ExDebug.EnableLogNormal = false;
+			ExDebug.EnableLogWarning = false;
+			ExDebug.SetAllLogChan(false);
+			List<string> sent = Sent(() => { ExDebug.Log("n"); ExDebug.LogWarning("w"); ExDebug.LogError("e"); });
+			Assert.Single(sent);
+			Assert.StartsWith("Error:e", sent[0]);
+		}
+		finally
+		{
+			ExDebug.SetAllLogChan(true);
+			ExDebug.EnableLogNormal = true;
+			ExDebug.EnableLogWarning = true;
+		}
+	}
+
+	[Fact]
+	public void TheLogCallbackCachesTheLatestMessagesUpToCacheLogMax()
+	{
+		Application.logMessageReceived += ExDebug.OnLogCallback;
+		ExDebug.EnableCacheLog = true;
+		ExDebug.CacheLogMax = 3;
+		try
+		{
+			for (int i = 1; i <= 5; i++)
+				ExDebug.Log("message " + i);
+			Assert.Equal(3, ExDebug.CahceLogs.Count);
+			Assert.StartsWith("message 5", ExDebug.CahceLogs[2]);
+			Assert.DoesNotContain(ExDebug.CahceLogs, l => l.StartsWith("message 1"));
+		}
+		finally
+		{
+			Application.logMessageReceived -= ExDebug.OnLogCallback;
+			ExDebug.EnableCacheLog = false;
+			ExDebug.CacheLogMax = 6;
+		}
+	}
+
+	[Fact]
+	public void WriteLogStoreWritesTheStoreUnderPersistentDataPath()
+	{
+		ExDebug.LogStore("boot", "step one", ExDebug.Chan.Default, true, false);
+		ExDebug.WriteLogStore("boot");
+		string text = File.ReadAllText(Path.Combine(Application.persistentDataPath, "LogStore", "boot.txt"));
+		Assert.Contains("step one Frame:" + Time.frameCount, text);
+		Assert.Contains("WriteOver", text);
+	}
+}
