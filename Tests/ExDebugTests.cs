@@ -47,6 +47,7 @@ public class ExDebugTests : Scene
 		Application.logMessageReceived += ExDebug.OnLogCallback;
 		ExDebug.EnableCacheLog = true;
 		ExDebug.CacheLogMax = 3;
+		ExDebug.CahceLogs.Clear();
 		try
 		{
 			for (int i = 1; i <= 5; i++)
