@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: scene objects, components and transforms, as far as the game's
-// scripts use them. Not the engine; it lets the scripts run on .NET.
+// scripts use them. Not the engine; it lets the scripts run on .NET. SetActive prints a line when
+// an object is shown or hidden, so the overlay can be read.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
