@@ -5,15 +5,6 @@ using Xunit;
 
 public class ExDebugTests : Scene
 {
-	static List<string> Sent(System.Action log)
-	{
-		List<string> sent = new List<string>();
-		Application.LogCallback record = (condition, trace, type) => sent.Add(type + ":" + condition);
-		Application.logMessageReceived += record;
-		try { log(); } finally { Application.logMessageReceived -= record; }
-		return sent;
-	}
-
 	[Fact]
 	public void ChannelsAndSwitchesDecideWhatIsSentButErrorsAlwaysGo()
 	{
@@ -23,13 +14,13 @@ public class ExDebugTests : Scene
 			ExDebug.SetLogChan(ExDebug.Chan.Engineer31, true);
 			Assert.True(ExDebug.CheckChan(ExDebug.Chan.Engineer31));
 			ExDebug.SetLogChan(ExDebug.Chan.Fight, false);
-			Assert.Empty(Sent(() => ExDebug.Log("fight", ExDebug.Chan.Fight)));
-			Assert.Single(Sent(() => ExDebug.Log("engineer", ExDebug.Chan.Engineer31)));
+			Assert.Empty(Logged(() => ExDebug.Log("fight", ExDebug.Chan.Fight)));
+			Assert.Single(Logged(() => ExDebug.Log("engineer", ExDebug.Chan.Engineer31)));
 
 			ExDebug.EnableLogNormal = false;
 			ExDebug.EnableLogWarning = false;
 			ExDebug.SetAllLogChan(false);
-			List<string> sent = Sent(() => { ExDebug.Log("n"); ExDebug.LogWarning("w"); ExDebug.LogError("e"); });
+			List<string> sent = Logged(() => { ExDebug.Log("n"); ExDebug.LogWarning("w"); ExDebug.LogError("e"); });
 			Assert.Single(sent);
 			Assert.StartsWith("Error:e", sent[0]);
 		}

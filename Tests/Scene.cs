@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -34,6 +35,16 @@ public abstract class Scene : IDisposable
 			Thread.Sleep(2);
 		}
 		Assert.True(done(), "not reached within " + maxFrames + " frames");
+	}
+
+	// What the engine's log received while run ran, as "type:condition".
+	protected static List<string> Logged(Action run)
+	{
+		List<string> logged = new List<string>();
+		Application.LogCallback record = (condition, trace, type) => logged.Add(type + ":" + condition);
+		Application.logMessageReceived += record;
+		try { run(); } finally { Application.logMessageReceived -= record; }
+		return logged;
 	}
 
 	protected static GameObject Find(string name)

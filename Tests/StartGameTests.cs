@@ -59,13 +59,6 @@ public class StartGameTests : Scene
 			&& Find("loadRoot")?.activeSelf == false);
 	}
 
-	static List<string> Errors()
-	{
-		List<string> errors = new List<string>();
-		Application.logMessageReceived += (condition, trace, type) => { if (type == LogType.Error) errors.Add(condition); };
-		return errors;
-	}
-
 	[Fact]
 	public void FirstRunDownloadsTheModuleAndSecondRunLoadsItFromPersistentDataPath()
 	{
@@ -94,12 +87,14 @@ public class StartGameTests : Scene
 			Assert.Contains(ExDebug.CahceLogs, l => l.Contains("module started"));
 
 			server.Requests.Clear();
-			List<string> errors = Errors();
-			StartScene();
-			RunToDownLoadStart(GamePluginManager.GetShareData("CVersion"));
+			List<string> logged = Logged(() =>
+			{
+				StartScene();
+				RunToDownLoadStart(GamePluginManager.GetShareData("CVersion"));
+			});
 			Assert.Contains("/Version.txt", server.Requests);
 			Assert.DoesNotContain("/Dll/DownLoad.bytes", server.Requests);
-			Assert.DoesNotContain(errors, e => e.Contains("no find"));
+			Assert.DoesNotContain(logged, e => e.StartsWith("Error:") && e.Contains("no find"));
 			Assert.Equal(2, GamePluginManager.GetShareData("CVersion")["DownLoad"].ToInt32());
 		}
 	}

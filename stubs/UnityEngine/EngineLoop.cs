@@ -49,7 +49,8 @@ namespace UnityEngine
                 Send(b, "OnGUI");
         }
 
-        static List<Behaviour> Running()
+        // The enabled behaviours of the active objects.
+        internal static List<Behaviour> Running()
         {
             return scene.SelectMany(g => g.components.OfType<Behaviour>()).Where(IsRunning).ToList();
         }

@@ -87,10 +87,13 @@ namespace UnityEngine
                 System.Console.WriteLine("[GameObject] " + name + (value ? " shown" : " hidden"));
             active = value;
             if (before != activeInHierarchy)
-            {
-                foreach (Behaviour b in components.OfType<Behaviour>().Where(b => b.enabled).ToList())
-                    EngineLoop.Send(b, value ? "OnEnable" : "OnDisable");
-            }
+                SendToEnabled(value ? "OnEnable" : "OnDisable");
+        }
+
+        void SendToEnabled(string message)
+        {
+            foreach (Behaviour b in components.OfType<Behaviour>().Where(b => b.enabled).ToList())
+                EngineLoop.Send(b, message);
         }
 
         internal void DestroyNow()
@@ -100,10 +103,7 @@ namespace UnityEngine
             foreach (GameObject child in EngineLoop.scene.Where(g => g.transform.parent == transform).ToList())
                 child.DestroyNow();
             if (activeInHierarchy)
-            {
-                foreach (Behaviour b in components.OfType<Behaviour>().Where(b => b.enabled).ToList())
-                    EngineLoop.Send(b, "OnDisable");
-            }
+                SendToEnabled("OnDisable");
             EngineLoop.StopCoroutines(this);
             destroyed = true;
             foreach (Component c in components)

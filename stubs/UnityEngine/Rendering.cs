@@ -42,8 +42,7 @@ namespace UnityEngine
         public float depth { get; set; }
         public CameraClearFlags clearFlags { get; set; }
 
-        public static Camera[] allCameras => EngineLoop.Objects.Where(g => g.activeInHierarchy)
-            .SelectMany(g => g.components.OfType<Camera>()).Where(c => c.enabled).ToArray();
+        public static Camera[] allCameras => EngineLoop.Running().OfType<Camera>().ToArray();
 
         // Viewport (0..1) to screen pixels.
         public Vector3 ViewportToScreenPoint(Vector3 position)
