@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Utility;
 using Xunit;
@@ -93,8 +94,29 @@ public class LoadingTests : Scene
 		EngineLoop.Tick(0.1f);
 		Click("backBtnSp");
 		EngineLoop.Tick(0.1f);
-		Assert.Equal(new[] { "sure 7", "back 7" }, calls);
+		// Inside the drawn button (110 x 60 pixels at 1280 x 720), near its corner.
+		Vector3 sure = Find("surBtnSp").transform.position;
+		Input.QueueClick(sure.x * Screen.width + 50, sure.y * Screen.height + 25);
+		EngineLoop.Tick(0.1f);
+		Assert.Equal(new[] { "sure 7", "back 7", "sure 7" }, calls);
 
+		Loading.HideBox();
+		Assert.False(Enabled());
+	}
+
+	[Fact]
+	public void TheSpinnerAndTheBoxWorkWhenTheBarWasNeverBuilt()
+	{
+		// As in a new process, where no bar was ever built.
+		typeof(Loading).GetField("mPro", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Loading.ShowRot(100);
+		Assert.True(Enabled());
+		Loading.HideRot();
+
+		List<object> calls = new List<object>();
+		Loading.ShowBox("text", "sure", "back", null);
+		Loading.Hide(false, calls.Add, "hidden");
+		Assert.Equal(new object[] { "hidden" }, calls);
 		Loading.HideBox();
 		Assert.False(Enabled());
 	}

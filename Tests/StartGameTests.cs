@@ -119,6 +119,17 @@ public class StartGameTests : Scene
 	}
 
 	[Fact]
+	public void ACenterReplyThatIsNotJsonShowsTheBox()
+	{
+		string center = Path.Combine(Temp, "center");
+		File.WriteAllText(center, "<html>maintenance</html>");
+		Resources.folder = ResourcesFor(FreePort());
+		File.WriteAllText(Path.Combine(Resources.folder, "Config.txt"), "{\"CenterUrl\":\"file://" + center + "\",\"Channel\":\"test\"}");
+		StartScene();
+		RunUntil(() => Find("boxRoot")?.activeSelf == true);
+	}
+
+	[Fact]
 	public void TestFlagTestNetAndTheIPhoneConfigChangeTheBoot()
 	{
 		int center = FreePort();

@@ -437,7 +437,7 @@ public class ExDebug {
 		if(!b) Directory.CreateDirectory(path);
 
 		string fullPath  = path +"/" + name + ".txt";
-		FileStream fs = new FileStream(fullPath, FileMode.OpenOrCreate, FileAccess.Write);
+		FileStream fs = new FileStream(fullPath, FileMode.Create, FileAccess.Write);
 		using(fs)
 		{
 			StreamWriter sw = new StreamWriter(fs,Encoding.UTF8);

@@ -158,8 +158,14 @@ public class StartGame : MonoBehaviour
 			if (string.IsNullOrEmpty(www.error)) {				
 				UnityEngine.Debug.Log(www.text);
 
-				JsonData jd = JsonMapper.ToObject(www.text);
-				int ret = jd["param"]["retCode"].ToInt32();
+				JsonData jd = null;
+				int ret = -1;
+				try {
+					jd = JsonMapper.ToObject(www.text);
+					ret = jd["param"]["retCode"].ToInt32();
+				} catch (Exception ex) {
+					UnityEngine.Debug.LogError(ex.Message + ", " + reqCDN);
+				}
 				if (ret == 0) {
 					m_UrlFormJd = jd["param"];
 					
@@ -167,6 +173,7 @@ public class StartGame : MonoBehaviour
 						m_UrlFormJd["urlResource"] = m_TestNetJd["Url"];
 					}
 
+					www.Dispose();
 					ExeCallBack(ExeOrder.Exe2_InitURL);
 					yield break;
 				}

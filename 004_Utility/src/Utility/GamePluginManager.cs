@@ -57,7 +57,7 @@ namespace Utility{
 		/// <summary>
 		/// Instances are cached under "dll:type", so "A" and "B" give "A:B". A repeat call reuses
 		/// the instance and calls PStart again. Returns 0 on start, -1 if the assembly was never
-		/// loaded, and -2 if the type is not found.
+		/// loaded, -2 if the type is not found, and -3 if it cannot be created.
 		/// </summary>
 		public static int LoadAndRunPlugin(string dll_name, string plugin_name, JsonData arg = null) {
 			string full_name = dll_name + ":" + plugin_name;
@@ -76,6 +76,8 @@ namespace Utility{
 				}
 				
 				plugin = CreateAndAddPlugin(full_name, objType);
+				if (plugin == null)
+					return -3;
 			}
 
 			

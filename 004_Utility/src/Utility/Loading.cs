@@ -419,8 +419,8 @@ namespace Utility
             var btnScale = new Vector3(88, 48, 1);
             // Hit area in screen pixels: the button size plus a 10 unit margin, converted from
             // design units.
-            mBoxBtnScale = new Vector3((btnScale.x + 10) * (1024f / Screen.width),
-                (btnScale.y + 10) * (mScreenHeight / Screen.height), 1);
+            mBoxBtnScale = new Vector3((btnScale.x + 10) * (Screen.width / 1024f),
+                (btnScale.y + 10) * (Screen.height / mScreenHeight), 1);
 
             var surBtnTex = createTexture(mBoxRoot, "surBtnSp", btnScale, new Vector3(70, -40, depth));
             // Button centres are converted to screen pixels once here, so the hit test in
@@ -454,6 +454,10 @@ namespace Utility
 
         private static void rotInit()
         {
+            if (mRoot == null)
+            {
+                rootInit();
+            }
             mRotAngle = 0;
             // The texture is cached after the first load; it draws nothing until the callback has
             // delivered it.
@@ -632,10 +636,10 @@ namespace Utility
         {
             mDestroyCall = call;
             mDestroyCallArg = arg;
-            // Hides at once when asked, when nothing was built, or when the bar is already full;
-            // otherwise the bar fills to 1 and loadUpdate hides it. mRoot not null does not
-            // guarantee mPro exists if only the box or spinner was shown.
-            if (immeditly || mRoot == null || mPro.localPosition.x == 1)
+            // Hides at once when asked, when no bar was built (only the box or spinner, or
+            // nothing, was shown), or when the bar is already full; otherwise the bar fills to 1
+            // and loadUpdate hides it.
+            if (immeditly || mRoot == null || mPro == null || mPro.localPosition.x == 1)
             {
                 doLoadHide();
             }
