@@ -61,7 +61,7 @@ public class AnimatorPlayer : MonoBehaviour
             return;
         }
         // The full-path hash needs a state on the base layer, which CrossFade targets as layer 0.
-        m_nameHash = Animator.StringToHash("Base Layer." + animName);;
+        m_nameHash = Animator.StringToHash("Base Layer." + animName);
         m_coroutine = StartCoroutine(delayPlay());
     }
 
@@ -73,7 +73,7 @@ public class AnimatorPlayer : MonoBehaviour
         while (animDelays.Length > index)
         {
             yield return new WaitForSeconds(animDelays[index]);
-            int nameHash = Animator.StringToHash("Base Layer." + animNames[index]); ;
+            int nameHash = Animator.StringToHash("Base Layer." + animNames[index]);
             m_animator.CrossFade(nameHash, animFades[index], 0, 0f);
             index++;
         }

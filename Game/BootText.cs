@@ -18,26 +18,16 @@ public class BootText
         if (jd == null) {
             return null;
         }
-
-        string txt = jd.text;
-        if (txt == null) {
-            return null;
-        }
-        return txt;
+        return jd.text;
     }
 
     string loadFilePersistent(string path)
     {
         string path2 = Path.Combine(Application.persistentDataPath, path);
-        if (!System.IO.File.Exists(path2)) {
+        if (!File.Exists(path2)) {
             return null;
         }
-
-        string txt = System.IO.File.ReadAllText(path2);
-        if (txt == null) {
-            return null;
-        }
-        return txt;
+        return File.ReadAllText(path2);
     }
 
     string loadFile(string path)

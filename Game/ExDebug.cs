@@ -157,13 +157,11 @@ public class ExDebug {
 		string threadId = Thread.CurrentThread.ManagedThreadId.ToString();
 		string time = DateTime.Now.ToString("MM-dd HH:mm:ss fff");
 		log += "\n\t[" + time + "]{thread:" + threadId + "}";
-		string str;
 		// Both the per-call flag and the global switch must be on to capture a trace; it is taken
 		// inside this method, so its top frames are the logger's own.
 		if(showStrace && EnableShowStrace)
 		{
-			str = new System.Diagnostics.StackTrace(true).ToString();
-			log += "\n\t(** " + str + " ** )\n";
+			log += "\n\t(** " + new System.Diagnostics.StackTrace(true) + " ** )\n";
 		}
 		else
 		{
@@ -215,13 +213,11 @@ public class ExDebug {
 	
 	public static void PopCacheLog(string text)
 	{
-		bool b = EnableCacheLog;
-		if(!b) return ;
+		if(!EnableCacheLog) return ;
 
 		// Drops the oldest entry before adding, so the list holds at most CacheLogMax items when
 		// the max is at least 1.
-		b = (mCacheLogs.Count >= CacheLogMax);
-		if(b) mCacheLogs.RemoveAt(0);
+		if(mCacheLogs.Count >= CacheLogMax) mCacheLogs.RemoveAt(0);
 
 		mCacheLogs.Add(text);
 	}
@@ -363,15 +359,13 @@ public class ExDebug {
 	public static void LogStore(string name,string str,Chan chan = Chan.Default,bool showFrame = true,bool showStrace = true)
 	{
 
-		bool b = EnableLogStore && CheckChan(chan);
-		if(!b)
+		if(!EnableLogStore || !CheckChan(chan))
 		{
 			return ;
 		}
 		// A store list is created on first use of its name, and entries stay in memory until they
 		// are written.
-		b = mLogStoreDict.ContainsKey(name);
-		if(!b)
+		if(!mLogStoreDict.ContainsKey(name))
 		{
 			mLogStoreDict[name] = new List<string>();
 		}
@@ -396,15 +390,13 @@ public class ExDebug {
 	public static void WriteLogStore(string name = null)
 	{
 		// With nothing stored, this only logs a notice and writes no file.
-		bool b = mLogStoreDict.Count == 0;
-		if(b)
+		if(mLogStoreDict.Count == 0)
 		{
-			Debug.Log(string.Format("WriteLogStore is Empty"));
+			Debug.Log("WriteLogStore is Empty");
 			return ;
 		}
 
-		b = name != null;
-		if(b)
+		if(name != null)
 		{
 			// The name must be a key in the store here, or the dictionary lookup throws; after
 			// writing, that store is removed.
@@ -425,16 +417,14 @@ public class ExDebug {
 
 	public static void WriteStringList(string name,List<string> strList,string path = null)
 	{
-		bool b = path == null;
-		if(b)
+		if(path == null)
 		{
 			// The default folder is under persistentDataPath, which is writable on devices; each
 			// store becomes "<name>.txt".
 			path = Application.persistentDataPath + "/LogStore";
 		}
 
-		b = Directory.Exists(path);
-		if(!b) Directory.CreateDirectory(path);
+		if(!Directory.Exists(path)) Directory.CreateDirectory(path);
 
 		string fullPath  = path +"/" + name + ".txt";
 		FileStream fs = new FileStream(fullPath, FileMode.Create, FileAccess.Write);

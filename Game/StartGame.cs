@@ -55,7 +55,7 @@ public class StartGame : MonoBehaviour
 		DataPath = Application.persistentDataPath;
 		Application.logMessageReceived += ExDebug.OnLogCallback;
 
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		string language = string.Empty;
 		BootText bootText = new BootText(language);
 		m_BootTextJd = bootText.Json;

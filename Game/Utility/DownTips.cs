@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Utility;
 
 namespace Utility{
 	public class DownTips {
@@ -20,16 +19,16 @@ namespace Utility{
 		}
 		/// <summary>
 		/// Coroutine that blocks until the confirm button fires. The back button quits the
-		/// application, so IsOver then never turns true. After confirm, the spinner shows for a
-		/// fixed 5 seconds.
+		/// application, so IsOver then never turns true. After confirm, the spinner turns at Speed
+		/// for WaitSeconds.
 		/// </summary>
 		public IEnumerator Tips(string str,string sueBtnText,string backBtnText){
 			m_isSure = false;
 			m_isOver = false;
-			Loading.ShowBox(str,sueBtnText,backBtnText,new Loading.LodingCallBack(SureCallBack),new Loading.LodingCallBack(BackCallBack));
+			Loading.ShowBox(str,sueBtnText,backBtnText,SureCallBack,BackCallBack);
 			while(m_isSure == false){yield return null;}
-			Loading.ShowRot(100);
-			yield return new WaitForSeconds(5f);
+			Loading.ShowRot(Speed);
+			yield return new WaitForSeconds(WaitSeconds);
 			Loading.HideRot();
 			m_isOver = true;
 		}

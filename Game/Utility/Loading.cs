@@ -35,7 +35,7 @@ namespace Utility
         /// Height of the layout in design units, with width fixed at 1024; rootInit recomputes it
         /// from the screen aspect ratio.
         /// </summary>
-        private static float mScreenHeight = 512;
+        private static float mScreenHeight = STANDE_HEIGHT;
         private static float mBackScale = 1f;
         private static string mLastBg = INIT_BG_NAME;
 
@@ -100,7 +100,7 @@ namespace Utility
         /// Waits for the bundle file to load, applies the named texture and calls back; the bundle
         /// is unloaded with false so the texture already handed out stays alive.
         /// </summary>
-        private static System.Collections.IEnumerator doLoadAssetFile(string path, string name, GUITexture tex, LodingCallBack loadCall)
+        private static IEnumerator doLoadAssetFile(string path, string name, GUITexture tex, LodingCallBack loadCall)
         {
             using (WWW www = new WWW("file:///" + path))
             {
@@ -323,7 +323,7 @@ namespace Utility
             // 0,0 at the screen centre; for example at 1920x1080, mScreenHeight = 1024*1080/1920 =
             // 576.
             mScreenHeight = (float)STANDE_WIDTH * Screen.height / Screen.width;
-            mBackScale = mBackScale = mScreenHeight / STANDE_HEIGHT;
+            mBackScale = mScreenHeight / STANDE_HEIGHT;
             rootTrans.localScale = new Vector3(1f / STANDE_WIDTH, 1f / mScreenHeight, 1f);
             mInstance = mRoot.AddComponent <Loading>();
             UnityEngine.Object.DontDestroyOnLoad(mRoot);
@@ -388,7 +388,7 @@ namespace Utility
 
             // The bar starts a full bar width to the left; with the parent scaled to 1024 wide, a
             // child x of 1 moves it fully into view.
-            var progressEmpty = createEmpty(mLoadRoot, "Progress", new Vector3(-1024, -mScreenHeight / 2 + 4, 0));
+            var progressEmpty = createEmpty(mLoadRoot, "Progress", new Vector3(-STANDE_WIDTH, -mScreenHeight / 2 + 4, 0));
             progressEmpty.transform.localScale = new Vector3(STANDE_WIDTH, 8, 1);
             var progressTex = createTexture(progressEmpty, "bar", Vector3.one, new Vector3(0, 0, zIndex));
             mPro = progressTex.transform;
@@ -419,7 +419,7 @@ namespace Utility
             var btnScale = new Vector3(88, 48, 1);
             // Hit area in screen pixels: the button size plus a 10 unit margin, converted from
             // design units.
-            mBoxBtnScale = new Vector3((btnScale.x + 10) * (Screen.width / 1024f),
+            mBoxBtnScale = new Vector3((btnScale.x + 10) * (Screen.width / (float)STANDE_WIDTH),
                 (btnScale.y + 10) * (Screen.height / mScreenHeight), 1);
 
             var surBtnTex = createTexture(mBoxRoot, "surBtnSp", btnScale, new Vector3(70, -40, depth));
