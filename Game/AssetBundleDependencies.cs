@@ -42,15 +42,15 @@ public class AssetBundleDependencies : MonoBehaviour {
 			// is computed only here, so changing either field afterwards leaves it out of date.
 			weakKey = meshKey + "_" + meshName;
 		}
-		public MeshDependencies(ParticleSystemRenderer _filter, string _mesh, string _name, string _objName){
-			particleRender = _filter;
+		public MeshDependencies(ParticleSystemRenderer _particleRender, string _mesh, string _name, string _objName){
+			particleRender = _particleRender;
 			meshKey = _mesh;
 			meshName = _name;
 			objName = _objName;
 			weakKey = meshKey + "_" + meshName;
 		}
-		public MeshDependencies(SkinnedMeshRenderer _filter, string _mesh, string _name, string _objName){
-			skinnedRender = _filter;
+		public MeshDependencies(SkinnedMeshRenderer _skinnedRender, string _mesh, string _name, string _objName){
+			skinnedRender = _skinnedRender;
 			meshKey = _mesh;
 			meshName = _name;
 			objName = _objName;

@@ -14,29 +14,29 @@ public class BootText
 
     string loadFileResources(string path)
     {
-        TextAsset jd = Resources.Load<TextAsset>(path);
-        if (jd == null) {
+        TextAsset asset = Resources.Load<TextAsset>(path);
+        if (asset == null) {
             return null;
         }
-        return jd.text;
+        return asset.text;
     }
 
     string loadFilePersistent(string path)
     {
-        string path2 = Path.Combine(Application.persistentDataPath, path);
-        if (!File.Exists(path2)) {
+        string fullPath = Path.Combine(Application.persistentDataPath, path);
+        if (!File.Exists(fullPath)) {
             return null;
         }
-        return File.ReadAllText(path2);
+        return File.ReadAllText(fullPath);
     }
 
     string loadFile(string path)
     {
-        string jd = loadFilePersistent(path);
-        if (jd == null) {
-            jd = loadFileResources(path);
+        string txt = loadFilePersistent(path);
+        if (txt == null) {
+            txt = loadFileResources(path);
         }
-        return jd;
+        return txt;
     }
 
     void init(string language)

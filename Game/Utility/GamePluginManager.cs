@@ -41,10 +41,10 @@ namespace Utility{
 		/// </summary>
 		public static IGamePlugin CreateAndAddPlugin(string name, Type type){
 			try{
-				IGamePlugin IGPlugin = (IGamePlugin)Activator.CreateInstance(type);
-				if (IGPlugin != null){
-					m_loaded_plugins.Add(name, IGPlugin);
-					return IGPlugin;
+				IGamePlugin plugin = (IGamePlugin)Activator.CreateInstance(type);
+				if (plugin != null){
+					m_loaded_plugins.Add(name, plugin);
+					return plugin;
 				}else{
 					Debug.LogError("plugin is null!!" + name + "," + type.FullName);
 				}

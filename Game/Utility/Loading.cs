@@ -69,7 +69,7 @@ namespace Utility
         /// Pivot for the spinner rotation, taken from the screen size when the component is
         /// created; it is not updated on resize.
         /// </summary>
-        private Vector2 m_rotScale = new Vector2(Screen.width / 2, Screen.height / 2);
+        private Vector2 m_rotPivot = new Vector2(Screen.width / 2, Screen.height / 2);
         private static Rect m_rotPos = new Rect(Screen.width / 2 - 37, Screen.height / 2 - 37, 74, 74);
 
         private static string mProgressText;
@@ -760,7 +760,7 @@ namespace Utility
             {
                 // The rotation matrix persists for the rest of this OnGUI call, so anything drawn
                 // after it would rotate too.
-                GUIUtility.RotateAroundPivot(mRotAngle, m_rotScale);
+                GUIUtility.RotateAroundPivot(mRotAngle, m_rotPivot);
                 GUI.DrawTexture(m_rotPos, mRotTexture, ScaleMode.StretchToFill);
             }
         }
@@ -768,9 +768,9 @@ namespace Utility
         private static GUITexture createTexture(GameObject parent,string name, Vector3 scale, Vector3 pos)
         {
             GameObject obj = createEmpty(parent, name, pos);
-            var screen = obj.AddComponent<GUITexture>();
+            var tex = obj.AddComponent<GUITexture>();
             obj.transform.localScale = scale;
-            return screen;
+            return tex;
         }
 
         private static GUIText createText(GameObject parent, string name, int size, Vector3 pos)
